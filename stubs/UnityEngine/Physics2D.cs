@@ -122,13 +122,14 @@ namespace UnityEngine
 
             HashSet<(Collider2D, Collider2D)> current = new HashSet<(Collider2D, Collider2D)>();
             List<Collider2D> colliders = Colliders();
+            Rigidbody2D[] bodies = colliders.Select(c => c.Body).ToArray();
 
             for (int i = 0; i < colliders.Count; i++)
             {
                 for (int j = i + 1; j < colliders.Count; j++)
                 {
                     Collider2D a = colliders[i], b = colliders[j];
-                    Rigidbody2D bodyA = a.Body, bodyB = b.Body;
+                    Rigidbody2D bodyA = bodies[i], bodyB = bodies[j];
                     bool trigger = a.isTrigger || b.isTrigger;
 
                     if (ReferenceEquals(a.gameObject, b.gameObject) || (bodyA != null && ReferenceEquals(bodyA, bodyB))
