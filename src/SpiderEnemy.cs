@@ -102,13 +102,13 @@ public class SpiderEnemy : MonoBehaviour
 
             if (distance > minimumTargetDistance)
             {
-                direction = GetNavigationDirection((Vector2)player.position, toPlayer.normalized);
+                direction = GetNavigationDirection(player.position, toPlayer.normalized);
                 activeTargetSpeedMultiplier = immobilizedTargetSpeedMultiplier;
             }
         }
         else if (distance > preferredDistance)
         {
-            direction = GetNavigationDirection((Vector2)player.position, toPlayer.normalized);
+            direction = GetNavigationDirection(player.position, toPlayer.normalized);
         }
         else if (distance < retreatDistance)
         {
